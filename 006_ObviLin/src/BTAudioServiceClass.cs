@@ -34,5 +34,9 @@ namespace ObviLin
         public virtual extern bool DisconnectAudioDevice();
         [DispId(5), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public virtual extern bool IsAudioDeviceConnected();
+        public virtual extern event _IBTAudioServiceEvents_AudioServiceEventReceivedEventHandler AudioServiceEventReceived;
+        public virtual extern event _IBTAudioServiceEvents_AudioServiceConnectedEventHandler AudioServiceConnected;
+        public virtual extern event _IBTAudioServiceEvents_AudioServiceDisconnectedEventHandler AudioServiceDisconnected;
+        public virtual extern event _IBTAudioServiceEvents_AudioServiceDataReceivedEventHandler AudioServiceDataReceived;
     }
 }

@@ -60,5 +60,9 @@ namespace ObviLin
         /// </summary>
         [DispId(10), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public virtual extern bool StopDeviceInquire();
+        public virtual extern event _IBTDeviceConfEvents_BTDeviceResponseEventHandler BTDeviceResponse;
+        public virtual extern event _IBTDeviceConfEvents_BTDeviceInquiryCompleteEventHandler BTDeviceInquiryComplete;
+        public virtual extern event _IBTDeviceConfEvents_BTDeviceServiceDiscoveryCompleteEventHandler BTDeviceServiceDiscoveryComplete;
+        public virtual extern event _IBTDeviceConfEvents_BTStackStatusChangeEventHandler BTStackStatusChange;
     }
 }
