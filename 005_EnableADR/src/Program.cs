@@ -18,7 +18,7 @@ namespace EnableADR
         [StructLayout(LayoutKind.Sequential)]
         public struct CopyDataStruct
         {
-            public int dwData;            //Specifies data to be passed
+            public IntPtr dwData;         //Specifies data to be passed
             public int cbData;            //The size, in bytes, of the data pointed to by the lpData member
             [MarshalAs(UnmanagedType.LPStr)]
             public string lpData;       //Pointer to data to be passed
@@ -67,7 +67,7 @@ namespace EnableADR
                     for (int i = 0; i < valueNames.Length; i++)
                     {
                         CopyDataStruct data = new CopyDataStruct();
-                        data.dwData = functionIdentifier;
+                        data.dwData = (IntPtr)functionIdentifier;
                         data.lpData = DeviceID;
                         // Byte count includes one extra byte for the terminating null that LPStr
                         // marshalling appends, so an empty DeviceID gives 1.
