@@ -27,13 +27,15 @@ namespace IMVCM.Tests
             return Path.Combine(Root, project, "bin", "Debug", "net48", file);
         }
 
-        public static Program Start(string project, string file, string args, string folder = null)
+        public static Program Start(string project, string file, string args, string folder = null, params string[] environment)
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Built(project, file) + "\" " + args);
             info.UseShellExecute = false;
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            for (int i = 0; i < environment.Length; i += 2)
+                info.EnvironmentVariables[environment[i]] = environment[i + 1];
             info.WorkingDirectory = folder ?? Path.GetDirectoryName(Built(project, file));
             return new Program(Process.Start(info));
         }
