@@ -57,6 +57,32 @@ namespace IMVCM
         private Mutex connectThreadMutex;
         private Mutex CP2Mutex;
 
+        /// <summary>
+        /// Makes the events, lists and locks the members use and subscribes to the stack's events;
+        /// the first StartPolling reads the paired list.
+        /// </summary>
+        public Bluetooth()
+        {
+            ExitEvent = new ManualResetEvent(false);
+            DiscoveryExitEvent = new ManualResetEvent(false);
+            ServiceDiscoveryExitEvent = new ManualResetEvent(false);
+            arraylist_BTDeviceInfo = new ArrayList();
+            connectThreadMutex = new Mutex();
+            CP2Mutex = new Mutex();
+            m_DefaultBTDeviceName = "";
+            m_DefaultBTDeviceAddr = "";
+            iBTDevice_scn = -1;
+            Initial = true;
+            IsVista = System.Environment.OSVersion.Version.Major >= 6;
+            m_BTDeviceConf.BTDeviceServiceDiscoveryComplete += new _IBTDeviceConfEvents_BTDeviceServiceDiscoveryCompleteEventHandler(m_BTDeviceConf_BTDeviceServiceDiscoveryComplete);
+            m_BTDeviceConf.BTStackStatusChange += new _IBTDeviceConfEvents_BTStackStatusChangeEventHandler(m_BTDeviceConf_BTStackStatusChange);
+            m_BTAudioService.AudioServiceEventReceived += new _IBTAudioServiceEvents_AudioServiceEventReceivedEventHandler(m_BTAudioService_AudioServiceEventReceived);
+            m_BTAudioService.AudioServiceConnected += new _IBTAudioServiceEvents_AudioServiceConnectedEventHandler(m_BTAudioService_AudioServiceConnected);
+            m_BTAudioService.AudioServiceDisconnected += new _IBTAudioServiceEvents_AudioServiceDisconnectedEventHandler(m_BTAudioService_AudioServiceDisconnected);
+            m_BTAudioService.AudioServiceDataReceived += new _IBTAudioServiceEvents_AudioServiceDataReceivedEventHandler(m_BTAudioService_AudioServiceDataReceived);
+            bluetoothEnable = m_BTDeviceConf.IsLocalDeviceReady();
+        }
+
         public string DefaultDeviceName
         {
             get

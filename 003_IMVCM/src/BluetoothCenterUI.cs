@@ -8,11 +8,8 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Runtime.InteropServices; 
 
-using Alririo.Empowering.Components;
-
 using Microsoft.Win32;
 using Alririo.Empowering.Windows.Forms;
-using skype_chat;
 
 
 namespace IMVCM
@@ -70,6 +67,48 @@ namespace IMVCM
         private System.Windows.Forms.ColumnHeader Device;
         private System.Windows.Forms.ColumnHeader Status;
         private System.Windows.Forms.ImageList imageList1;
+
+        /// <summary>
+        /// Lists the paired devices, the default one first, and follows the device inquiry of the
+        /// Bluetooth link's stack.
+        /// </summary>
+        public BluetoothCenterUI(Bluetooth alririoBTDevice, IMVCMUI alririoIMVCMUI)
+        {
+            InitializeComponent();
+            this.alririoBTDevice = alririoBTDevice;
+            this.alririoIMVCMUI = alririoIMVCMUI;
+
+            resources = new System.Resources.ResourceManager(typeof(BluetoothCenterUI));
+            statusReady = resources.GetString("statusReady");
+            statusDefault = resources.GetString("statusDefault");
+            statusNew = resources.GetString("statusNew");
+            CurrentUseImage = (Image)resources.GetObject("CurrentUseImage");
+            PairedImage = (Image)resources.GetObject("PairedImage");
+            NewImage = (Image)resources.GetObject("NewImage");
+            imageList1.Images.Add(CurrentUseImage);
+            imageList1.Images.Add(PairedImage);
+            imageList1.Images.Add(NewImage);
+
+            WaitingCursor = Cursors.WaitCursor;
+            BTDeviceDiscoveryTimer = new System.Timers.Timer(30000);
+            BTDeviceDiscoveryTimer.Elapsed += new System.Timers.ElapsedEventHandler(BTDeviceDiscoveryTimer_Elapsed);
+
+            BluetoothDeviceArray = new System.Collections.ArrayList();
+            DefaultBTDeviceAddr = alririoBTDevice.DefaultDeviceAddr;
+            foreach (object[] device in alririoBTDevice.GetRemoteDeviceInfomation())
+            {
+                bool isDefault = device[0].ToString() == DefaultBTDeviceAddr;
+                ListViewItem item = new ListViewItem(device[1] + "(" + BDADDRIntToHex(device[0].ToString()) + ")");
+                item.ImageIndex = isDefault ? 0 : 1;
+                item.SubItems.Add(isDefault ? statusDefault : statusReady);
+                int index = isDefault ? 0 : BluetoothDeviceArray.Count;
+                BluetoothDeviceArray.Insert(index, new object[] { device[0].ToString(), device[1].ToString(), "1", "0" });
+                BluetoothDeviceList.Items.Insert(index, item);
+            }
+
+            alririoBTDevice.BTDeviceConfClass.BTDeviceResponse += new ObviLin._IBTDeviceConfEvents_BTDeviceResponseEventHandler(m_BTDeviceConf_BTDeviceResponse);
+            alririoBTDevice.BTDeviceConfClass.BTDeviceInquiryComplete += new ObviLin._IBTDeviceConfEvents_BTDeviceInquiryCompleteEventHandler(m_BTDeviceConf_BTDeviceInquiryComplete);
+        }
 
         /// <summary>
         /// Runs when an inquiry ends. On Vista and later it looks up names still missing, then

@@ -11,7 +11,7 @@ namespace EnableADR
     /// Command-line switch that sends an on or off command to every call-agent window listed under
     /// the registry AgentList key.
     /// </summary>
-    class Program
+    public class Program
     {
         public const int WM_COPYDATA = 0x004A;
 
