@@ -6,7 +6,7 @@ build: $(NATIVE)
 
 test: build
 	mkdir -p tests/bin/registry
-	HOME=$(CURDIR)/tests/bin MONO_REGISTRY_PATH=$(CURDIR)/tests/bin/registry xvfb-run -a dotnet test IMVCM.slnx --no-build
+	MONO_IOMAP=all HOME=$(CURDIR)/tests/bin MONO_REGISTRY_PATH=$(CURDIR)/tests/bin/registry xvfb-run -a dotnet test IMVCM.slnx --no-build
 
 stubs/user32/libuser32.so: stubs/user32/user32.c
 	gcc -shared -fPIC -O2 -Wall -o $@ $< -lX11 -lpthread

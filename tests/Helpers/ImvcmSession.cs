@@ -21,7 +21,6 @@ namespace IMVCM.Tests
         {
             File.WriteAllText(Devices, devices);
             Environment.SetEnvironmentVariable("OBVILIN_DEVICES", Devices);
-            Registry.CurrentUser.DeleteSubKeyTree(Key, false);
             if (defaultAddr != null)
             {
                 RegistryKey key = Registry.CurrentUser.CreateSubKey(Key);
@@ -55,7 +54,7 @@ namespace IMVCM.Tests
 
         public void Dispose()
         {
-            Session.OnWindowThread(() => { UI.alririoInfoBar.Dispose(); UI.Dispose(); return 0; });
+            Session.OnWindowThread(() => { UI.Dispose(); UI.alririoInfoBar.Dispose(); return 0; });
             Registry.CurrentUser.DeleteSubKeyTree(Key, false);
             Session.Dispose();
             File.Delete(Devices);
