@@ -10,6 +10,7 @@ namespace IMVCM
     using System.Windows.Forms;
     using Microsoft.Win32;
     using System.Text;
+    using CopyDataStruct = EnableADR.Program.CopyDataStruct;
 
     /// <summary>
     /// Hidden control that owns the headset link: it restores the default device from the registry,

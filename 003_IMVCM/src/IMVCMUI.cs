@@ -5,6 +5,7 @@ namespace IMVCM
     using System.Windows.Forms;
     using EvteVia;
     using SkypeControl;
+    using CopyDataStruct = EnableADR.Program.CopyDataStruct;
 
     /// <summary>
     /// The program's hidden main window. It creates and joins the Bluetooth link, the call control
