@@ -149,6 +149,7 @@ namespace EvteVia
 			// form origin.
 			brsh.TranslateTransform(rectStart.X, rectStart.Y);
 			e.Graphics.FillRectangle(brsh, rectStart);
+			brsh.Dispose();
 
 
 			//
@@ -180,7 +181,7 @@ namespace EvteVia
 			grfx.DrawString(
 				m_info1.TextArray[(int)m_info1.Index].ToString(),
 				this.Font,
-				new SolidBrush(Color.White),
+				Brushes.White,
 				new Rectangle (m_info1.TextLocation, this.Size));
 
 			//
@@ -193,7 +194,7 @@ namespace EvteVia
 			grfx.DrawString(
 				m_info2.TextArray[(int)m_info2.Index].ToString(),
 				this.Font,
-				new SolidBrush(Color.White),
+				Brushes.White,
 				new Rectangle (m_info2.TextLocation, this.Size));
 			
 
@@ -281,7 +282,10 @@ namespace EvteVia
 
 			// Captions wider than 500 pixels are measured as wrapped, so their width tops out near
 			// 500.
-			return g.MeasureString(t, this.Font, 500, f);
+			SizeF size = g.MeasureString(t, this.Font, 500, f);
+			f.Dispose();
+			g.Dispose();
+			return size;
 		}
 		protected override void OnDoubleClick(System.EventArgs e)
 		{

@@ -100,7 +100,7 @@ namespace SkypeControl
 			// WM_COPYDATA
 			//
 			Platform.CopyDataStruct cds = new Platform.CopyDataStruct();
-			cds.dwData = 1;
+			cds.dwData = (UIntPtr)1;
 			cds.lpData = theCommand;
 			// cbData counts the terminating null that ANSI marshaling appends. For example, "GET
 			// CONNSTATUS" is 14 characters, so cbData is 15 when every character is single-byte.

@@ -288,7 +288,7 @@ namespace SkypeControl
 		public static readonly uint WM_COPYDATA = 0x004A;
 		public struct CopyDataStruct 
 		{  
-			public ulong dwData;
+			public UIntPtr dwData;
 			/// <summary>
 			/// Byte count including the terminating null, set by the sender.
 			/// </summary>

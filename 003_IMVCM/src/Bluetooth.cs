@@ -3,6 +3,7 @@ namespace IMVCM
     using System;
     using System.Collections;
     using System.IO;
+    using System.Linq;
     using ObviLin;
     using System.Management;
     using System.Runtime.InteropServices;
@@ -164,7 +165,7 @@ namespace IMVCM
                 {
                     // Only paired devices are listed. Each entry is {address, name, "1", "0"}, and
                     // callers index into it by position.
-                    if (!arraylist_BTDeviceInfo.Contains(new object[] { arrayBTDevice[0], arrayBTDevice[1], arrayBTDevice[2], "0" }) &&                       
+                    if (!arraylist_BTDeviceInfo.Cast<object[]>().Any(device => (string)device[0] == arrayBTDevice[0]) &&                       
                         m_BTDeviceConf.IsDeviceParing(arrayBTDevice[0].ToString()))
                     {
                         arraylist_BTDeviceInfo.Add(new object[] { arrayBTDevice[0], arrayBTDevice[1], "1", "0" });
@@ -182,7 +183,7 @@ namespace IMVCM
             if (m_BTDeviceConf.StartDeviceParing(BTDeviceAddress))
             {
                 ServiceDiscoveryExitEvent.Reset();
-                m_BTDeviceConf.StartServiceDiscovery(m_DefaultBTDeviceAddr);
+                m_BTDeviceConf.StartServiceDiscovery(BTDeviceAddress);
                 // This blocks for up to 15 s until the discovery callback sets the event. The
                 // method returns true once pairing starts, whether or not discovery finished in
                 // time.
@@ -377,14 +378,14 @@ namespace IMVCM
 
                 if (DefaultDeviceName.Contains("Alririo Xpress VoIP Phone"))
                 {
-                    RegistryKey localKey = Registry.CurrentUser;
+                    RegistryKey localKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList");
                     // The helper window list is read from the current user first and from the
                     // local machine only if the current user has none.
-                    if (localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList") == null)
-                        localKey = Registry.LocalMachine;
-                    if (localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList") != null)
+                    if (localKey == null)
+                        localKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList");
+                    if (localKey != null)
                     {
-                        string[] localValueName = localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList").GetValueNames();
+                        string[] localValueName = localKey.GetValueNames();
                         CopyDataStruct WmCopyDataEnable;
                         // dwData 0x10 carries the enable/disable state and 0x11 the signal source.
                         // Helper windows tell the two apart by this value.
@@ -403,10 +404,11 @@ namespace IMVCM
                             // Each value under the list is a window title. FindWindow with no
                             // class matches on the title alone, and wParam passes this window's
                             // handle as the WM_COPYDATA sender.
-                            handle = FindWindow(IntPtr.Zero, localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList").GetValue(localValueName[iCounter]).ToString());
+                            handle = FindWindow(IntPtr.Zero, localKey.GetValue(localValueName[iCounter]).ToString());
                             SendMessage(handle, WM_COPYDATA, alririoIMVCMUI.Handle, ref WmCopyDataEnable);
                             SendMessage(handle, WM_COPYDATA, alririoIMVCMUI.Handle, ref WmCopyDataSignalsource);
                         }                        
+                        localKey.Close();
                         LogToFile("send 0x10 0x11 enable message to card phone");
                     }                    
                 
@@ -467,12 +469,12 @@ namespace IMVCM
 
                 if (DefaultDeviceName.Contains("Alririo Xpress VoIP Phone"))
                 {
-                    RegistryKey localKey = Registry.CurrentUser;
-                    if (localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList") == null)
-                        localKey = Registry.LocalMachine;
-                    if (localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList") != null)
+                    RegistryKey localKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList");
+                    if (localKey == null)
+                        localKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList");
+                    if (localKey != null)
                     {
-                        string[] localValueName = localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList").GetValueNames();                       
+                        string[] localValueName = localKey.GetValueNames();                       
                       
                         
                         CopyDataStruct WmCopyDataDisable;
@@ -484,9 +486,10 @@ namespace IMVCM
                         for (int iCounter = 0; iCounter < localValueName.Length; iCounter++)
                         {
                             IntPtr handle;
-                            handle = FindWindow(IntPtr.Zero, localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\CPAgentList").GetValue(localValueName[iCounter]).ToString());
+                            handle = FindWindow(IntPtr.Zero, localKey.GetValue(localValueName[iCounter]).ToString());
                             SendMessage(handle, WM_COPYDATA, alririoIMVCMUI.Handle, ref WmCopyDataDisable);
                         }
+                        localKey.Close();
 
                     }
                   }
@@ -923,10 +926,9 @@ namespace IMVCM
 
         public void LogToFile(string message)
         {
-            RegistryKey localKey = Registry.CurrentUser;
+            RegistryKey localKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\IMVCM\Log");
             // Logging happens only when the TalroVel log value exists under the current user.
-            if (localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\IMVCM\Log") != null &&
-                (localKey.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\IMVCM\Log").GetValue("TalroVelLog") != null))
+            if (localKey != null && (localKey.GetValue("TalroVelLog") != null))
             {
                 string logFileLocation = System.Environment.GetEnvironmentVariable("appdata");
 
@@ -952,6 +954,8 @@ namespace IMVCM
                 {
                 }
             }
+            if (localKey != null)
+                localKey.Close();
         }
     }
 }

@@ -58,9 +58,9 @@ namespace EnableADR
             RegistryKey rootRegion = Registry.LocalMachine;
             RegistryKey subRoot;
             string[] valueNames;
-            if (rootRegion.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\AgentList") != null)
+            subRoot = rootRegion.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\AgentList");
+            if (subRoot != null)
             {
-                subRoot = rootRegion.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\AgentList");
                 valueNames = subRoot.GetValueNames();
                 if (valueNames != null)
                 {
@@ -78,6 +78,7 @@ namespace EnableADR
                         SendMessage(hWnd, Program.WM_COPYDATA, Process.GetCurrentProcess().Handle, ref data);
                     }
                 }
+                subRoot.Close();
             }
         }
     }

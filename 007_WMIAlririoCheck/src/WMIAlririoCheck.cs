@@ -35,6 +35,7 @@ namespace WMIAlririoCheck
             // A bool is not an int, so SetValue writes it as the string "True" or "False", not as
             // a DWORD.
             alririoVoIP.SetValue("IsAlririoMachine", itisAlririoMachine);
+            alririoVoIP.Close();
             
         }
     }

@@ -28,6 +28,6 @@ void cpuid(CUPIDARGS *args)
 	if (leaf == 0x80000000)
 		args->eax = 0x80000008;
 	else if (leaf == 0x80000008)
-		args->ecx = (uint32_t)((processors > 0 ? processors : 1) - 1) & 0xf;
+		args->ecx = (uint32_t)((processors > 0 ? processors : 1) - 1) & 0xff;
 #endif
 }

@@ -35,10 +35,10 @@ namespace CPUInfo
             }
             catch (Exception)
             {
-                
+                return (1);
             }
 
-            // Exit code is always 0, even when writing fails.
+            // Exit code is 0 once the result is written; a failed write returns 1 above.
             return (0);
         }
     }

@@ -115,8 +115,8 @@ namespace CPUInformation
             {
                 cpuidArgs.eax = 0x80000008;
                 CPUID.cpuid(ref cpuidArgs);
-                // The low four bits of ecx hold the count minus one, so a value of 3 gives 4.
-                maxphysicalcore = (int)(cpuidArgs.ecx & 0xf) + 1;
+                // The low eight bits of ecx hold the count minus one, so a value of 3 gives 4.
+                maxphysicalcore = (int)(cpuidArgs.ecx & 0xff) + 1;
             }
 
             // On Intel, leaf 4 replaces any count from the extended leaf.
