@@ -14,11 +14,13 @@ namespace SkypeControlExample
         static void Main()
         {
             SkypeProxy proxy = null;
+            SynchronizationContext windowContext = null;
             ManualResetEvent created = new ManualResetEvent(false);
             // The proxy's window gets its replies on the thread that created it, so that thread pumps messages.
             Thread window = new Thread(() =>
             {
                 proxy = new SkypeProxy();
+                windowContext = SynchronizationContext.Current;
                 proxy.SkypeResponse += (sender, e) => Console.WriteLine("SkypeResponse: " + e.Response);
                 proxy.CallStatusChanged += (call, status) => Console.WriteLine("CallStatusChanged: call {0} {1}", call.ID, status);
                 proxy.ConnectionStatusChanged += status => Console.WriteLine("ConnectionStatusChanged: " + status);
@@ -38,8 +40,12 @@ namespace SkypeControlExample
                 if (line == "calls")
                 {
                     Console.WriteLine("APIAttachmentStatus: {0}, ConnectionStatus: {1}", proxy.APIAttachmentStatus, proxy.ConnectionStatus);
-                    foreach (Call call in proxy.GetActiveCallList())
-                        Console.WriteLine("call {0} {1} {2} {3}", call.ID, call.Status, call.Type, call.ConferenceID);
+                    // The window thread rebuilds the call list on each reply, so the list is read there.
+                    windowContext.Send(state =>
+                    {
+                        foreach (Call call in proxy.GetActiveCallList())
+                            Console.WriteLine("call {0} {1} {2} {3}", call.ID, call.Status, call.Type, call.ConferenceID);
+                    }, null);
                 }
                 else if (line != "")
                     proxy.SendCommand(line);
