@@ -14,19 +14,19 @@ namespace IMVCM.Tests
             using (Program agent = Processes.Start("stubs/Agent", "Agent.exe", "\"ADR Test Agent\""))
             {
                 Assert.True(agent.WaitFor("ready"));
-                using (Program on = Processes.Start("005_EnableADR", "EnableADR.exe", "on"))
+                using (Program on = Processes.Start("EnableADR", "EnableADR.exe", "on"))
                 {
                     Assert.True(on.Exit());
                     Assert.True(on.WaitFor("On"));
                 }
                 Assert.True(agent.WaitFor("dwData=3"));
-                using (Program off = Processes.Start("005_EnableADR", "EnableADR.exe", "OFF"))
+                using (Program off = Processes.Start("EnableADR", "EnableADR.exe", "OFF"))
                 {
                     Assert.True(off.Exit());
                     Assert.True(off.WaitFor("Off"));
                 }
                 Assert.True(agent.WaitFor("dwData=4"));
-                using (Program other = Processes.Start("005_EnableADR", "EnableADR.exe", "foo"))
+                using (Program other = Processes.Start("EnableADR", "EnableADR.exe", "foo"))
                 {
                     Assert.True(other.Exit());
                     Thread.Sleep(1000);

@@ -12,7 +12,7 @@ namespace IMVCM.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(folder);
-            using (Program run = Processes.Start("004_CPUInfo", "rtnCPUCore.exe", "", folder))
+            using (Program run = Processes.Start("CPUInfo", "rtnCPUCore.exe", "", folder))
                 Assert.True(run.Exit());
             Assert.Equal(Environment.ProcessorCount > 1 ? "1" : "0", File.ReadAllText(Path.Combine(folder, "result.txt")).Trim());
             Directory.Delete(folder, true);
@@ -25,7 +25,7 @@ namespace IMVCM.Tests
         {
             string vendor = Path.GetTempFileName();
             File.WriteAllText(vendor, manufacturer + "\n");
-            using (Program run = Processes.Start("007_WMIAlririoCheck", "WMIAlririoCheck.exe", "", null, "DMI_SYS_VENDOR", vendor))
+            using (Program run = Processes.Start("WMIAlririoCheck", "WMIAlririoCheck.exe", "", null, "DMI_SYS_VENDOR", vendor))
                 Assert.True(run.Exit());
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\alririo\AlririoVoIP\IMVCM"))
                 Assert.Equal(expected, key.GetValue("IsAlririoMachine"));

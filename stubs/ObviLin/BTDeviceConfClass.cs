@@ -1,5 +1,6 @@
 // Part of the ObviLin stand-in: the device-configuration class of the Bluetooth stack, over the
-// devices of the settings file. Its events reach 006's sink helpers through its connection point.
+// devices of the settings file. Its events reach the interop's sink helpers through its connection
+// point.
 namespace ObviLin
 {
     using System;

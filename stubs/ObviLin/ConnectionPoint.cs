@@ -1,5 +1,5 @@
-// Part of the ObviLin stand-in: the connection point through which 006's event providers advise
-// their sink helpers, and through which the stand-in's classes raise their events.
+// Part of the ObviLin stand-in: the connection point through which the interop's event providers
+// advise their sink helpers, and through which the stand-in's classes raise their events.
 namespace ObviLin
 {
     using System;
