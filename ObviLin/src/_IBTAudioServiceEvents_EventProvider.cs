@@ -31,32 +31,13 @@ namespace ObviLin
     /// </summary>
     private void Init()
     {
-      IConnectionPoint connectionPoint = (IConnectionPoint)null;
-      // These sixteen bytes use Guid's byte-array layout to give the ID of the outgoing interface
-      // to find.
-      Guid eventsGuid = new Guid(new byte[16]
-      {
-        (byte) 120,
-        (byte) 162,
-        (byte) 70,
-        (byte) 35,
-        (byte) 49,
-        (byte) 235,
-        (byte) 58,
-        (byte) 79,
-        (byte) 170,
-        (byte) 170,
-        (byte) 99,
-        (byte) 55,
-        (byte) 204,
-        (byte) 248,
-        (byte) 219,
-        (byte) 46
-      });
+      IConnectionPoint connectionPoint = null;
+      // The ID of the outgoing interface to find.
+      Guid eventsGuid = typeof(_IBTAudioServiceEvents).GUID;
       // A failing HRESULT surfaces as an exception here, leaving both fields unset, so the next
       // add tries again.
       this.m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out connectionPoint);
-      this.m_ConnectionPoint = (IConnectionPoint) connectionPoint;
+      this.m_ConnectionPoint = connectionPoint;
       this.m_aEventSinkHelpers = new System.Collections.ArrayList();
     }
     /// <summary>
@@ -67,7 +48,7 @@ namespace ObviLin
     {
       add
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_ConnectionPoint == null)
@@ -78,19 +59,19 @@ namespace ObviLin
           int pdwCookie;
           // Advise runs before the helper is listed, so if it throws, nothing is stored and no
           // cookie is left behind. The cookie is what Unadvise needs later.
-          this.m_ConnectionPoint.Advise((object) sinkHelper, out pdwCookie);
+          this.m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
           sinkHelper.m_dwCookie = pdwCookie;
           sinkHelper.m_AudioServiceEventReceivedDelegate = value;
-          this.m_aEventSinkHelpers.Add((object) sinkHelper);
+          this.m_aEventSinkHelpers.Add(sinkHelper);
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
       remove
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           // Removing from a provider with no subscriptions, or removing a delegate that was never
@@ -107,7 +88,7 @@ namespace ObviLin
             // Delegate equality compares target and method, so a newly built delegate for the same
             // handler still matches. Only the first match is withdrawn, and a null value matches
             // nothing. Sinks for the other events leave this field null and are skipped.
-            if (sinkHelper.m_AudioServiceEventReceivedDelegate != null && sinkHelper.m_AudioServiceEventReceivedDelegate.Equals((object) value))
+            if (sinkHelper.m_AudioServiceEventReceivedDelegate != null && sinkHelper.m_AudioServiceEventReceivedDelegate.Equals(value))
             {
               this.m_aEventSinkHelpers.RemoveAt(index);
               this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
@@ -118,9 +99,9 @@ namespace ObviLin
                 break;
               // The last sink is gone, so release the runtime callable wrapper and clear both
               // fields; the next add then runs Init again.
-              Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-              this.m_ConnectionPoint = (IConnectionPoint) null;
-              this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+              Marshal.ReleaseComObject(this.m_ConnectionPoint);
+              this.m_ConnectionPoint = null;
+              this.m_aEventSinkHelpers = null;
               break;
             }
             ++index;
@@ -129,7 +110,7 @@ namespace ObviLin
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
     }
@@ -141,26 +122,26 @@ namespace ObviLin
     {
       add
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_ConnectionPoint == null)
             this.Init();
           _IBTAudioServiceEvents_SinkHelper sinkHelper = new _IBTAudioServiceEvents_SinkHelper();
           int pdwCookie;
-          this.m_ConnectionPoint.Advise((object) sinkHelper, out pdwCookie);
+          this.m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
           sinkHelper.m_dwCookie = pdwCookie;
           sinkHelper.m_AudioServiceConnectedDelegate = value;
-          this.m_aEventSinkHelpers.Add((object) sinkHelper);
+          this.m_aEventSinkHelpers.Add(sinkHelper);
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
       remove
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_aEventSinkHelpers == null)
@@ -172,15 +153,15 @@ namespace ObviLin
           do
           {
             _IBTAudioServiceEvents_SinkHelper sinkHelper = (_IBTAudioServiceEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-            if (sinkHelper.m_AudioServiceConnectedDelegate != null && sinkHelper.m_AudioServiceConnectedDelegate.Equals((object) value))
+            if (sinkHelper.m_AudioServiceConnectedDelegate != null && sinkHelper.m_AudioServiceConnectedDelegate.Equals(value))
             {
               this.m_aEventSinkHelpers.RemoveAt(index);
               this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
               if (count > 1)
                 break;
-              Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-              this.m_ConnectionPoint = (IConnectionPoint) null;
-              this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+              Marshal.ReleaseComObject(this.m_ConnectionPoint);
+              this.m_ConnectionPoint = null;
+              this.m_aEventSinkHelpers = null;
               break;
             }
             ++index;
@@ -189,7 +170,7 @@ namespace ObviLin
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
     }
@@ -201,26 +182,26 @@ namespace ObviLin
     {
       add
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_ConnectionPoint == null)
             this.Init();
           _IBTAudioServiceEvents_SinkHelper sinkHelper = new _IBTAudioServiceEvents_SinkHelper();
           int pdwCookie;
-          this.m_ConnectionPoint.Advise((object) sinkHelper, out pdwCookie);
+          this.m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
           sinkHelper.m_dwCookie = pdwCookie;
           sinkHelper.m_AudioServiceDisconnectedDelegate = value;
-          this.m_aEventSinkHelpers.Add((object) sinkHelper);
+          this.m_aEventSinkHelpers.Add(sinkHelper);
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
       remove
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_aEventSinkHelpers == null)
@@ -232,15 +213,15 @@ namespace ObviLin
           do
           {
             _IBTAudioServiceEvents_SinkHelper sinkHelper = (_IBTAudioServiceEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-            if (sinkHelper.m_AudioServiceDisconnectedDelegate != null && sinkHelper.m_AudioServiceDisconnectedDelegate.Equals((object) value))
+            if (sinkHelper.m_AudioServiceDisconnectedDelegate != null && sinkHelper.m_AudioServiceDisconnectedDelegate.Equals(value))
             {
               this.m_aEventSinkHelpers.RemoveAt(index);
               this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
               if (count > 1)
                 break;
-              Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-              this.m_ConnectionPoint = (IConnectionPoint) null;
-              this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+              Marshal.ReleaseComObject(this.m_ConnectionPoint);
+              this.m_ConnectionPoint = null;
+              this.m_aEventSinkHelpers = null;
               break;
             }
             ++index;
@@ -249,7 +230,7 @@ namespace ObviLin
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
     }
@@ -261,26 +242,26 @@ namespace ObviLin
     {
       add
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_ConnectionPoint == null)
             this.Init();
           _IBTAudioServiceEvents_SinkHelper sinkHelper = new _IBTAudioServiceEvents_SinkHelper();
           int pdwCookie;
-          this.m_ConnectionPoint.Advise((object) sinkHelper, out pdwCookie);
+          this.m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
           sinkHelper.m_dwCookie = pdwCookie;
           sinkHelper.m_AudioServiceDataReceivedDelegate = value;
-          this.m_aEventSinkHelpers.Add((object) sinkHelper);
+          this.m_aEventSinkHelpers.Add(sinkHelper);
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
       remove
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_aEventSinkHelpers == null)
@@ -292,15 +273,15 @@ namespace ObviLin
           do
           {
             _IBTAudioServiceEvents_SinkHelper sinkHelper = (_IBTAudioServiceEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-            if (sinkHelper.m_AudioServiceDataReceivedDelegate != null && sinkHelper.m_AudioServiceDataReceivedDelegate.Equals((object) value))
+            if (sinkHelper.m_AudioServiceDataReceivedDelegate != null && sinkHelper.m_AudioServiceDataReceivedDelegate.Equals(value))
             {
               this.m_aEventSinkHelpers.RemoveAt(index);
               this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
               if (count > 1)
                 break;
-              Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-              this.m_ConnectionPoint = (IConnectionPoint) null;
-              this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+              Marshal.ReleaseComObject(this.m_ConnectionPoint);
+              this.m_ConnectionPoint = null;
+              this.m_aEventSinkHelpers = null;
               break;
             }
             ++index;
@@ -309,7 +290,7 @@ namespace ObviLin
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
     }
@@ -327,8 +308,8 @@ namespace ObviLin
     {
       // Calls this instance's Finalize through reflection, then suppresses finalization so the
       // collector does not call it again.
-      typeof(object).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke((object) this, (object[]) null);
-      GC.SuppressFinalize((object) this);
+      typeof(object).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, null);
+      GC.SuppressFinalize(this);
     }
   }
 }

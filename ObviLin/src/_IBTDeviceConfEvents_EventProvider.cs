@@ -30,32 +30,13 @@ namespace ObviLin
     /// </summary>
     private void Init()
     {
-      IConnectionPoint connectionPoint = (IConnectionPoint)null;
-      // These sixteen bytes, in Guid's byte-array order, identify the outgoing interface requested
-      // from the container.
-      Guid eventsGuid = new Guid(new byte[16]
-      {
-        (byte) 37,
-        (byte) 184,
-        (byte) 29,
-        (byte) 149,
-        (byte) 7,
-        (byte) 45,
-        (byte) 49,
-        (byte) 76,
-        (byte) 130,
-        (byte) 97,
-        (byte) 226,
-        (byte) 7,
-        (byte) 51,
-        (byte) 70,
-        (byte) 54,
-        (byte) 129
-      });
+      IConnectionPoint connectionPoint = null;
+      // The ID of the outgoing interface to find.
+      Guid eventsGuid = typeof(_IBTDeviceConfEvents).GUID;
       // If the container does not offer this interface, the call throws and neither field is
       // assigned.
       this.m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out connectionPoint);
-      this.m_ConnectionPoint = (IConnectionPoint) connectionPoint;
+      this.m_ConnectionPoint = connectionPoint;
       this.m_aEventSinkHelpers = new System.Collections.ArrayList();
     }
     /// <summary>
@@ -66,7 +47,7 @@ namespace ObviLin
     {
       add
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_ConnectionPoint == null)
@@ -77,19 +58,19 @@ namespace ObviLin
           int pdwCookie;
           // The helper is added to the list only after Advise succeeds, so a failed Advise leaves
           // no entry to unadvise.
-          this.m_ConnectionPoint.Advise((object) sinkHelper, out pdwCookie);
+          this.m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
           sinkHelper.m_dwCookie = pdwCookie;
           sinkHelper.m_BTDeviceResponseDelegate = value;
-          this.m_aEventSinkHelpers.Add((object) sinkHelper);
+          this.m_aEventSinkHelpers.Add(sinkHelper);
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
       remove
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           // Returns quietly when nothing is subscribed or when no sink holds the given delegate.
@@ -105,7 +86,7 @@ namespace ObviLin
             // Matches by delegate equality, meaning same target and same method. Only the first
             // match in subscription order is removed, a null value matches nothing, and sinks
             // belonging to the other events have this field null.
-            if (sinkHelper.m_BTDeviceResponseDelegate != null && sinkHelper.m_BTDeviceResponseDelegate.Equals((object) value))
+            if (sinkHelper.m_BTDeviceResponseDelegate != null && sinkHelper.m_BTDeviceResponseDelegate.Equals(value))
             {
               this.m_aEventSinkHelpers.RemoveAt(index);
               this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
@@ -116,9 +97,9 @@ namespace ObviLin
                 break;
               // That was the only sink, so release the wrapper and reset both fields so that a
               // later add reconnects through Init.
-              Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-              this.m_ConnectionPoint = (IConnectionPoint) null;
-              this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+              Marshal.ReleaseComObject(this.m_ConnectionPoint);
+              this.m_ConnectionPoint = null;
+              this.m_aEventSinkHelpers = null;
               break;
             }
             ++index;
@@ -127,7 +108,7 @@ namespace ObviLin
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
     }
@@ -139,26 +120,26 @@ namespace ObviLin
     {
       add
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_ConnectionPoint == null)
             this.Init();
           _IBTDeviceConfEvents_SinkHelper sinkHelper = new _IBTDeviceConfEvents_SinkHelper();
           int pdwCookie;
-          this.m_ConnectionPoint.Advise((object) sinkHelper, out pdwCookie);
+          this.m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
           sinkHelper.m_dwCookie = pdwCookie;
           sinkHelper.m_BTDeviceInquiryCompleteDelegate = value;
-          this.m_aEventSinkHelpers.Add((object) sinkHelper);
+          this.m_aEventSinkHelpers.Add(sinkHelper);
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
       remove
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_aEventSinkHelpers == null)
@@ -170,15 +151,15 @@ namespace ObviLin
           do
           {
             _IBTDeviceConfEvents_SinkHelper sinkHelper = (_IBTDeviceConfEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-            if (sinkHelper.m_BTDeviceInquiryCompleteDelegate != null && sinkHelper.m_BTDeviceInquiryCompleteDelegate.Equals((object) value))
+            if (sinkHelper.m_BTDeviceInquiryCompleteDelegate != null && sinkHelper.m_BTDeviceInquiryCompleteDelegate.Equals(value))
             {
               this.m_aEventSinkHelpers.RemoveAt(index);
               this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
               if (count > 1)
                 break;
-              Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-              this.m_ConnectionPoint = (IConnectionPoint) null;
-              this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+              Marshal.ReleaseComObject(this.m_ConnectionPoint);
+              this.m_ConnectionPoint = null;
+              this.m_aEventSinkHelpers = null;
               break;
             }
             ++index;
@@ -187,7 +168,7 @@ namespace ObviLin
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
     }
@@ -199,26 +180,26 @@ namespace ObviLin
     {
       add
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_ConnectionPoint == null)
             this.Init();
           _IBTDeviceConfEvents_SinkHelper sinkHelper = new _IBTDeviceConfEvents_SinkHelper();
           int pdwCookie;
-          this.m_ConnectionPoint.Advise((object) sinkHelper, out pdwCookie);
+          this.m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
           sinkHelper.m_dwCookie = pdwCookie;
           sinkHelper.m_BTDeviceServiceDiscoveryCompleteDelegate = value;
-          this.m_aEventSinkHelpers.Add((object) sinkHelper);
+          this.m_aEventSinkHelpers.Add(sinkHelper);
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
       remove
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_aEventSinkHelpers == null)
@@ -230,15 +211,15 @@ namespace ObviLin
           do
           {
             _IBTDeviceConfEvents_SinkHelper sinkHelper = (_IBTDeviceConfEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-            if (sinkHelper.m_BTDeviceServiceDiscoveryCompleteDelegate != null && sinkHelper.m_BTDeviceServiceDiscoveryCompleteDelegate.Equals((object) value))
+            if (sinkHelper.m_BTDeviceServiceDiscoveryCompleteDelegate != null && sinkHelper.m_BTDeviceServiceDiscoveryCompleteDelegate.Equals(value))
             {
               this.m_aEventSinkHelpers.RemoveAt(index);
               this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
               if (count > 1)
                 break;
-              Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-              this.m_ConnectionPoint = (IConnectionPoint) null;
-              this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+              Marshal.ReleaseComObject(this.m_ConnectionPoint);
+              this.m_ConnectionPoint = null;
+              this.m_aEventSinkHelpers = null;
               break;
             }
             ++index;
@@ -247,7 +228,7 @@ namespace ObviLin
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
     }
@@ -259,26 +240,26 @@ namespace ObviLin
     {
       add
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_ConnectionPoint == null)
             this.Init();
           _IBTDeviceConfEvents_SinkHelper sinkHelper = new _IBTDeviceConfEvents_SinkHelper();
           int pdwCookie;
-          this.m_ConnectionPoint.Advise((object) sinkHelper, out pdwCookie);
+          this.m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
           sinkHelper.m_dwCookie = pdwCookie;
           sinkHelper.m_BTStackStatusChangeDelegate = value;
-          this.m_aEventSinkHelpers.Add((object) sinkHelper);
+          this.m_aEventSinkHelpers.Add(sinkHelper);
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
       remove
       {
-        Monitor.Enter((object) this);
+        Monitor.Enter(this);
         try
         {
           if (this.m_aEventSinkHelpers == null)
@@ -290,15 +271,15 @@ namespace ObviLin
           do
           {
             _IBTDeviceConfEvents_SinkHelper sinkHelper = (_IBTDeviceConfEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-            if (sinkHelper.m_BTStackStatusChangeDelegate != null && sinkHelper.m_BTStackStatusChangeDelegate.Equals((object) value))
+            if (sinkHelper.m_BTStackStatusChangeDelegate != null && sinkHelper.m_BTStackStatusChangeDelegate.Equals(value))
             {
               this.m_aEventSinkHelpers.RemoveAt(index);
               this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
               if (count > 1)
                 break;
-              Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-              this.m_ConnectionPoint = (IConnectionPoint) null;
-              this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+              Marshal.ReleaseComObject(this.m_ConnectionPoint);
+              this.m_ConnectionPoint = null;
+              this.m_aEventSinkHelpers = null;
               break;
             }
             ++index;
@@ -307,7 +288,7 @@ namespace ObviLin
         }
         finally
         {
-          Monitor.Exit((object) this);
+          Monitor.Exit(this);
         }
       }
     }
@@ -325,8 +306,8 @@ namespace ObviLin
     {
       // Invokes this instance's Finalize via reflection, then suppresses finalization so it is not
       // run a second time by the collector.
-      typeof(object).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke((object) this, (object[]) null);
-      GC.SuppressFinalize((object) this);
+      typeof(object).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, null);
+      GC.SuppressFinalize(this);
     }
   }
 }
