@@ -175,11 +175,11 @@ namespace EvteVia
 			// draw Info 1
 			//
 			grfx.DrawImage(
-				m_info1.ImageArray.Images[(int)m_info1.Index].Image, 
+				m_info1.ImageArray.Images[m_info1.Index].Image, 
 				new Rectangle (m_info1.ImageLocation, 
-						   m_info1.ImageArray.Images[(int)m_info1.Index].Image.Size));
+						   m_info1.ImageArray.Images[m_info1.Index].Image.Size));
 			grfx.DrawString(
-				m_info1.TextArray[(int)m_info1.Index].ToString(),
+				m_info1.TextArray[m_info1.Index].ToString(),
 				this.Font,
 				Brushes.White,
 				new Rectangle (m_info1.TextLocation, this.Size));
@@ -188,11 +188,11 @@ namespace EvteVia
 			// draw Info 2
 			//
 			grfx.DrawImage(
-				m_info2.ImageArray.Images[(int)m_info2.Index].Image, 
+				m_info2.ImageArray.Images[m_info2.Index].Image, 
 				new Rectangle (m_info2.ImageLocation, 
-						   m_info2.ImageArray.Images[(int)m_info2.Index].Image.Size));
+						   m_info2.ImageArray.Images[m_info2.Index].Image.Size));
 			grfx.DrawString(
-				m_info2.TextArray[(int)m_info2.Index].ToString(),
+				m_info2.TextArray[m_info2.Index].ToString(),
 				this.Font,
 				Brushes.White,
 				new Rectangle (m_info2.TextLocation, this.Size));
@@ -206,12 +206,10 @@ namespace EvteVia
 			{
 				case WM_NCHITTEST:
 					base.WndProc (ref m);
-					int n_HTCLIENT = HTCLIENT;
-					int n_HTCAPTION = HTCAPTION;
 					// Reporting client-area hits as caption hits lets the user drag the borderless
 					// bar from anywhere on its surface.
-					if (m.Result.ToInt32() == n_HTCLIENT)
-						m.Result = (System.IntPtr)n_HTCAPTION;
+					if (m.Result.ToInt32() == HTCLIENT)
+						m.Result = (System.IntPtr)HTCAPTION;
 					return;
 				// Close requests, such as Alt+F4, are swallowed so the bar stays alive; only the
 				// close button hides it.
@@ -311,7 +309,7 @@ namespace EvteVia
 			m_info1.TextLocation = new Point(m_info1.ImageLocation.X+22, m_info1.TextLocation.Y);
 			// The icon and padding take 26 pixels plus 10 after the text. For example, a widest
 			// caption of 120.3 pixels rounds up to 121, giving 26 + 121 + 10 = 157.
-			m_info1.WindowSize = 26 + (int)Math.Ceiling((double)width) + 10;
+			m_info1.WindowSize = 26 + (int)Math.Ceiling(width) + 10;
 
 			foreach ( string t in m_info2.TextArray )
 			{
@@ -324,7 +322,7 @@ namespace EvteVia
 			// the values above and a 2 pixel divider, that is 10 + 48 + 157 + 2 = 217.
 			m_info2.ImageLocation = new Point(10 + m_info1.ImageLocation.X + m_info1.WindowSize + m_bmpBgLine.Width, m_info1.ImageLocation.Y);
 			m_info2.TextLocation = new Point(m_info2.ImageLocation.X+22, m_info2.TextLocation.Y);
-			m_info2.WindowSize = 22 + (int)Math.Ceiling((double)width2) + 10;
+			m_info2.WindowSize = 22 + (int)Math.Ceiling(width2) + 10;
 
 
 

@@ -52,7 +52,7 @@ namespace IMVCM
         public bool ConferenceCallFlag;
         public IMVCMUI alririoIMVCMUI;
         public IMCallControl VoIPCallControl;
-        private bool poolingFlag;
+        private bool pollingFlag;
         private bool IsVista;
         private bool Initial;
         private Thread connectThread;
@@ -166,7 +166,7 @@ namespace IMVCM
                     // Only paired devices are listed. Each entry is {address, name, "1", "0"}, and
                     // callers index into it by position.
                     if (!arraylist_BTDeviceInfo.Cast<object[]>().Any(device => (string)device[0] == arrayBTDevice[0]) &&                       
-                        m_BTDeviceConf.IsDeviceParing(arrayBTDevice[0].ToString()))
+                        m_BTDeviceConf.IsDeviceParing(arrayBTDevice[0]))
                     {
                         arraylist_BTDeviceInfo.Add(new object[] { arrayBTDevice[0], arrayBTDevice[1], "1", "0" });
                     }
@@ -266,7 +266,7 @@ namespace IMVCM
                    
                     // This flag lets the connection-lost handler start a new connect thread, which
                     // keeps the link retrying.
-                    poolingFlag = true;
+                    pollingFlag = true;
                     // At most one connect thread runs. A finished thread is replaced; a live one
                     // is left alone.
                     if (connectThread == null)
@@ -276,7 +276,6 @@ namespace IMVCM
                     }
                     else if (!connectThread.IsAlive)
                     {
-                        connectThread = null;
                         connectThread = new Thread(new ThreadStart(ConnectToHeadset));
                         connectThread.Start();
                        
@@ -290,7 +289,7 @@ namespace IMVCM
         {
             // This must be cleared before the thread is stopped, so a connection-lost event
             // arriving now does not start a new connect thread.
-            poolingFlag = false;
+            pollingFlag = false;
             if (connectThread != null)
             {
                 if (connectThread.IsAlive)
@@ -450,7 +449,7 @@ namespace IMVCM
                 Thread.Sleep(3000);
                 
                 // A reconnect is started only while polling is on; StopPolling clears the flag.
-                if (poolingFlag == true)
+                if (pollingFlag == true)
                 {                
                     if (connectThread == null)
                     {
@@ -459,7 +458,6 @@ namespace IMVCM
                     }
                     else if (!connectThread.IsAlive)
                     {
-                        connectThread = null;
                         connectThread = new Thread(new ThreadStart(ConnectToHeadset));
                         connectThread.Start();
 

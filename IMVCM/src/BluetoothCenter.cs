@@ -410,10 +410,9 @@ namespace IMVCM
         /// </summary>
         private string BDADDRIntToHex(string BDADDR)
         {
-            string strInt = BDADDR;
             string strHex = "";
 
-            string[] strIntArray = strInt.Split(':');
+            string[] strIntArray = BDADDR.Split(':');
 
             for (int i = 0; i < strIntArray.Length; i++)
             {

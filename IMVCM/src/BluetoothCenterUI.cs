@@ -288,7 +288,7 @@ namespace IMVCM
             // Converts each colon-separated decimal part to hex and pads it to two digits, e.g.
             // "0:17:131" becomes "00:11:83". A part that is not a decimal integer, including an
             // empty address, makes Int32.Parse throw.
-            for (int i = 0; i < System.Convert.ToInt32(BDADDRSplit.Length); i++)
+            for (int i = 0; i < BDADDRSplit.Length; i++)
             {
                 BDADDRSplit[i] = System.Int32.Parse(BDADDRSplit[i]).ToString("X");
                 // Values 0 to 15 give a single hex digit, so a leading zero keeps every part two
@@ -300,7 +300,7 @@ namespace IMVCM
             }
 
             string strBDADDR = "";
-            for (int j = 0; j < System.Convert.ToInt32(BDADDRSplit.Length); j++)
+            for (int j = 0; j < BDADDRSplit.Length; j++)
             {
                 strBDADDR = strBDADDR + BDADDRSplit[j] + ':';
             }
@@ -410,12 +410,12 @@ namespace IMVCM
                     // array and the list at the same index so they stay aligned.
                     for (int j = 0; j < BluetoothDeviceArray.Count; j++)
                     {
-                        object[] APIArrayList = (object[])BluetoothDeviceArray[j];
+                        object[] BluetoothDeviceParams = (object[])BluetoothDeviceArray[j];
                         bool DeviceExist = false;
                         for (int k = 0; k < APIInfoList.Count; k++)
                         {
                             object[] BluetoothDeviceParamsAPI = (object[])APIInfoList[k];
-                            if (APIArrayList[0].ToString() == BluetoothDeviceParamsAPI[0].ToString())
+                            if (BluetoothDeviceParams[0].ToString() == BluetoothDeviceParamsAPI[0].ToString())
                             {
                                 DeviceExist = true;
                                 break;

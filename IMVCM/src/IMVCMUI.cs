@@ -14,7 +14,6 @@ namespace IMVCM
     /// </summary>
     public class IMVCMUI : Form
     {
-        public const int WM_COPYDATA = 0x4a;
         public string CurrentUsedAudioDeviceID = "";
         public Bluetooth alririoBluetooth;
         public IMCallControl VoIPCallControl;
@@ -87,7 +86,7 @@ namespace IMVCM
         /// <summary>The card phones' buttons arrive as WM_COPYDATA, and are handled on a thread of their own.</summary>
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == WM_COPYDATA)
+            if (m.Msg == Bluetooth.WM_COPYDATA)
             {
                 CopyDataStruct cds = (CopyDataStruct)m.GetLParam(typeof(CopyDataStruct));
                 if (cds.lpData == "ok_button" || cds.lpData == "cancel_button")

@@ -51,10 +51,9 @@ namespace SkypeControl
 		//
 		public bool Connect()
 		{
-			IntPtr handle = this.Handle;
 			IntPtr retvalue;
 			// wParam carries our handle so the peer knows where to reply. The timeout is 100 ms.
-			IntPtr zero = Platform.SendMessageTimeout (
+			IntPtr sent = Platform.SendMessageTimeout (
 				Platform.HWND_BROADCAST, UM_VCMDiscovery,
 				this.Handle,		// wParam
 				IntPtr.Zero,		// lParam
@@ -64,7 +63,7 @@ namespace SkypeControl
 
 			// SendMessageTimeout returns nonzero if successful.
 			//
-			if ( zero != IntPtr.Zero )
+			if ( sent != IntPtr.Zero )
 				return true;
 
 			return false;

@@ -67,12 +67,12 @@ namespace SkypeControl
 		/// for SkypeResponse.
 		/// </summary>
 		public SkypeProxy()
-		{{
+		{
 			mySkypeClient.SkypeResponse +=new SkypeResponseHandler(mySkypeClient_SkypeResponse);
 			mySkypeClient.CallStatusChanged +=new SkypeCallStatusChangeHandler(mySkypeClient_CallStatusChanged);
 			mySkypeClient.ConnectionStatusChanged +=new SkypeConnectionStatusChangeHandler(mySkypeClient_ConnectionStatusChanged);
 			mySkypeClient.APIStatusChanged +=new SkypeAPIStatusChangedHandler(mySkypeClient_APIStatusChanged);
-		}}
+		}
 
 		#region Event Handlers
 		
@@ -136,8 +136,7 @@ namespace SkypeControl
 		{
 			// True only means the broadcast was delivered. Attachment is reported later, when the
 			// peer answers with the discovery message.
-			bool retVal = mySkypeClient.Connect();
-			return retVal;
+			return mySkypeClient.Connect();
 		}
 
 		// Send a command to the Skype API
@@ -148,8 +147,7 @@ namespace SkypeControl
 		public bool SendCommand(String theCommand)
 		{
 			// This always returns true; delivery of the reply is not confirmed.
-			bool retVal = mySkypeClient.Command(theCommand);
-			return retVal;
+			return mySkypeClient.Command(theCommand);
 		}
 
 		// return active call list
@@ -165,8 +163,7 @@ namespace SkypeControl
 				mySkypeClient.ActiveCallList = mySkypeClient.GetActiveCallList();
 				IsInitial = false;
 			}
-			CallCollection retVal = mySkypeClient.ActiveCallList;
-			return retVal;
+			return mySkypeClient.ActiveCallList;
 		}
 
 		// update active call list
@@ -177,10 +174,10 @@ namespace SkypeControl
 		public void UpdateActiveCallList(int id, SkypeCallProgress status)
 		{
 			// SearchFromID gives -1 for an unknown id, and then nothing changes.
-			int retVal = mySkypeClient.ActiveCallList.SearchFromID(id);
-			if (retVal != -1) {
+			int index = mySkypeClient.ActiveCallList.SearchFromID(id);
+			if (index != -1) {
 				// This changes only the cached entry; nothing is sent to the peer.
-				mySkypeClient.ActiveCallList[retVal].Status = status;
+				mySkypeClient.ActiveCallList[index].Status = status;
 			}
 		}
 		#endregion	

@@ -15,9 +15,9 @@ typedef struct {
 	uint32_t ebx;
 	uint32_t ecx;
 	uint32_t edx;
-} CUPIDARGS;
+} CPUIDARGS;
 
-void cpuid(CUPIDARGS *args)
+void cpuid(CPUIDARGS *args)
 {
 #if defined(__i386__) || defined(__x86_64__)
 	__cpuid_count(args->eax, args->ecx, args->eax, args->ebx, args->ecx, args->edx);

@@ -20,7 +20,7 @@ namespace CPUInformation
 
     public class CPUID
     {
-        public struct CUPIDARGS
+        public struct CPUIDARGS
         {
             public UInt32 eax;
             public UInt32 ebx;
@@ -31,7 +31,7 @@ namespace CPUInformation
         public class CPUID_32
         {
             [DllImport("CPUID.dll")]
-            public static extern void cpuid(ref CUPIDARGS cpuidArgs);
+            public static extern void cpuid(ref CPUIDARGS cpuidArgs);
             [DllImport("CPUID.dll")]
             public static extern float ProcSpeedCalc();
         }
@@ -39,7 +39,7 @@ namespace CPUInformation
         public class CPUID_64
         {
             [DllImport("CPUID_64.dll")]
-            public static extern void cpuid(ref CUPIDARGS cpuidArgs);
+            public static extern void cpuid(ref CPUIDARGS cpuidArgs);
             [DllImport("CPUID_64.dll")]
             public static extern float ProcSpeedCalc();
         }
@@ -52,7 +52,7 @@ namespace CPUInformation
             is32Bit = (IntPtr.Size == 4);
         }
 
-        static public void cpuid(ref CUPIDARGS cpuidArgs)
+        static public void cpuid(ref CPUIDARGS cpuidArgs)
         {
 
             if (is32Bit)
@@ -79,11 +79,11 @@ namespace CPUInformation
 
     public class CPUInfomation
     {
-        private CPUID.CUPIDARGS cpuidArgs;
+        private CPUID.CPUIDARGS cpuidArgs;
 
         public CPUInfomation()
         {
-            cpuidArgs = new CPUID.CUPIDARGS();
+            cpuidArgs = new CPUID.CPUIDARGS();
         }
 
         public int GetCPUPhysicalCore()
@@ -162,8 +162,7 @@ namespace CPUInformation
         private CPUVendor GetVendor(string s)
         {
             // Matching is exact and case-sensitive; anything else maps to UNKNOWN.
-            string vendorstr = s;
-            switch (vendorstr)
+            switch (s)
             {
                 case "AuthenticAMD":
                     return CPUVendor.AMD;
